@@ -58,7 +58,7 @@ namespace DD2.HeroTextureLoader
                 watcher = null;
             }
             LoadTexturePaths();
-            watcher = new FileSystemWatcher(textureStorePath.Value, "*.png") {
+            watcher = new FileSystemWatcher(Path.Combine(Paths.GameRootPath, textureStorePath.Value), "*.png") {
                 IncludeSubdirectories = true,
             };
             watcher.Changed += (sender, args) => {
