@@ -18,7 +18,7 @@ public static class Game
                 plugin.Config.Bind("Paths", "TexturesStore", "HeroSkins", "").Value = line.Substring(4);
                 continue;
             }
-            var names = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var names = line.Split(' ');
             var material = LoadPrefab("hero_prefab", "mdl_hero", names);
             for (var i = 0; i < names.Length; i++)
                 Console.WriteLine($"{names[i]} {material.GetTexture(i).width}x{material.GetTexture(i).height}");

@@ -1,4 +1,4 @@
-// Stand-in for BepInEx 5, the plug-in loader: only the members that the plug-in, the example and the tests call.
+// Stand-in for BepInEx 5, the plug-in loader: only the members that are called.
 using System;
 using System.Collections.Generic;
 using BepInEx.Configuration;

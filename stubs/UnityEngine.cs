@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine, the engine: only the members that the plug-in, the example and the tests call.
+// Stand-in for UnityEngine, the engine: only the members that are called.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,14 +29,14 @@ namespace UnityEngine
         {
             var component = new T { gameObject = this };
             components.Add(component);
-            typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, null);
+            typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(component, null);
             return component;
         }
     }
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        public GameObject gameObject;
 
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
@@ -75,7 +75,7 @@ namespace UnityEngine
         public int width, height;
     }
 
-    public enum TextureFormat { ARGB32 = 5 }
+    public enum TextureFormat { ARGB32 }
 
     public class Texture2D : Texture
     {
@@ -87,7 +87,7 @@ namespace UnityEngine
 
         public bool LoadImage(byte[] data)
         {
-            var image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
+            var image = ImageResult.FromMemory(data);
             width = image.Width;
             height = image.Height;
             return true;
