@@ -60,6 +60,7 @@ namespace DD2.HeroTextureLoader
             LoadTexturePaths();
             watcher = new FileSystemWatcher(Path.Combine(Paths.GameRootPath, textureStorePath.Value), "*.png") {
                 IncludeSubdirectories = true,
+                EnableRaisingEvents = true,
             };
             watcher.Changed += (sender, args) => {
                 Logger.LogInfo("Files in texture path changed, reloading!");

@@ -1,8 +1,10 @@
 using System.IO;
+using System.Threading;
 using StbImageWriteSharp;
+using UnityEngine;
 using Xunit;
 
-// The stand-ins' state is shared: each test has its own game folder and texture names.
+// The stand-ins' state is shared: each test has its own folder and texture names.
 public class HeroTextureLoaderTests
 {
     private static string NewGameRoot() => Directory.CreateTempSubdirectory().FullName;
@@ -12,6 +14,14 @@ public class HeroTextureLoaderTests
         Directory.CreateDirectory(folder);
         using var stream = File.Create(Path.Combine(folder, name + ".png"));
         new ImageWriter().WritePng(new byte[width * height * 4], width, height, ColorComponents.RedGreenBlueAlpha, stream);
+    }
+
+    // The watcher reloads the index on another thread.
+    private static Texture LoadOnceIndexed(string name, int width)
+    {
+        Texture texture = null;
+        SpinWait.SpinUntil(() => (texture = Game.LoadPrefab("hero_prefab", "mdl_hero", name).GetTexture(0)).width == width, 5000);
+        return texture;
     }
 
     [Fact]
@@ -31,5 +41,26 @@ public class HeroTextureLoaderTests
         Assert.Same(material.GetTexture(0), Game.LoadPrefab("hero_prefab", "mdl_hero", "start_body_d").GetTexture(0));
         Assert.Equal(1, Game.LoadPrefab("hero_model", "mdl_hero", "start_body_d").GetTexture(0).width);
         Assert.Equal(1, Game.LoadPrefab("hero_prefab", "body_hero", "start_body_d").GetTexture(0).width);
+    }
+
+    [Fact]
+    public void PngWrittenWhileRunningIsUsedByTheNextPrefab()
+    {
+        var root = NewGameRoot();
+        Game.Start(root);
+        WritePng(Path.Combine(root, "HeroSkins"), "running_arm_d", 64, 32);
+        Assert.Equal(32, LoadOnceIndexed("running_arm_d", 64).height);
+    }
+
+    [Fact]
+    public void MovedFolderIsCreatedIndexedAndWatched()
+    {
+        var root = NewGameRoot();
+        WritePng(Path.Combine(root, "HeroSkins"), "moved_arm_d", 2, 2);
+        Game.Start(root).Config.Bind("Paths", "TexturesStore", "HeroSkins", "").Value = "Other";
+        Assert.True(Directory.Exists(Path.Combine(root, "Other")));
+        Assert.Equal(1, Game.LoadPrefab("hero_prefab", "mdl_hero", "moved_arm_d").GetTexture(0).width);
+        WritePng(Path.Combine(root, "Other"), "moved_leg_d", 16, 8);
+        Assert.Equal(8, LoadOnceIndexed("moved_leg_d", 16).height);
     }
 }
