@@ -40,7 +40,7 @@ public static class Game
         mesh.transform.SetParent(model.transform);
         var material = mesh.AddComponent<SkinnedMeshRenderer>().material = new Material();
         for (var i = 0; i < textureNames.Length; i++)
-            material.SetTexture(i, new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = textureNames[i] });
+            material.SetTexture(i, textureNames[i] == null ? null : new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = textureNames[i] });
         ResourceRedirection.ResourceLoaded(prefab);
         return material;
     }

@@ -90,6 +90,8 @@ namespace DD2.HeroTextureLoader
                                         foreach (var id in ids)
                                         {
                                             var tex = mesh.material.GetTexture(id);
+                                            if (tex == null)
+                                                continue;
                                             string texName = tex.name;
 
                                             Logger.LogInfo($"Trying to load tex {texName}");

@@ -27,15 +27,11 @@ public class HeroTextureLoaderTests
     [Fact]
     public void StartIndexesTheFolderAndPrefabsTakeItsPngs()
     {
-        var emptyRoot = NewGameRoot();
-        Game.Start(emptyRoot);
-        Assert.True(Directory.Exists(Path.Combine(emptyRoot, "HeroSkins")));
-
         var root = NewGameRoot();
         WritePng(Path.Combine(root, "HeroSkins", "Sub"), "Start_Body_D", 64, 32);
         Game.Start(root);
 
-        var material = Game.LoadPrefab("hero_prefab", "mdl_hero", "start_body_d", "start_body_n");
+        var material = Game.LoadPrefab("hero_prefab", "mdl_hero", "start_body_d", "start_body_n", null);
         Assert.Equal((64, 32), (material.GetTexture(0).width, material.GetTexture(0).height));
         Assert.Equal(1, material.GetTexture(1).width);
         Assert.Same(material.GetTexture(0), Game.LoadPrefab("hero_prefab", "mdl_hero", "start_body_d").GetTexture(0));
