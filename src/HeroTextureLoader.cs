@@ -62,10 +62,14 @@ namespace DD2.HeroTextureLoader
                 IncludeSubdirectories = true,
                 EnableRaisingEvents = true,
             };
-            watcher.Changed += (sender, args) => {
+            FileSystemEventHandler reload = (sender, args) => {
                 Logger.LogInfo("Files in texture path changed, reloading!");
                 LoadTexturePaths();
             };
+            watcher.Changed += reload;
+            watcher.Created += reload;
+            watcher.Deleted += reload;
+            watcher.Renamed += reload.Invoke;
         }
 
         private void ReplaceTextures(AssetLoadedContext obj)

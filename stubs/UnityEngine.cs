@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine, the engine: only the members that are called.
+// Stand-in for UnityEngine: only the members that are called.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace UnityEngine
     {
         public GameObject gameObject;
 
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }

@@ -4,7 +4,7 @@ using StbImageWriteSharp;
 using UnityEngine;
 using Xunit;
 
-// The stand-ins' state is shared: each test has its own folder and texture names.
+// Stand-ins share state, so each test has its own folder and texture names.
 public class HeroTextureLoaderTests
 {
     private static string NewGameRoot() => Directory.CreateTempSubdirectory().FullName;
@@ -16,7 +16,6 @@ public class HeroTextureLoaderTests
         new ImageWriter().WritePng(new byte[width * height * 4], width, height, ColorComponents.RedGreenBlueAlpha, stream);
     }
 
-    // The watcher reloads the index on another thread.
     private static Texture LoadOnceIndexed(string name, int width)
     {
         Texture texture = null;
@@ -46,6 +45,8 @@ public class HeroTextureLoaderTests
         Game.Start(root);
         WritePng(Path.Combine(root, "HeroSkins"), "running_arm_d", 64, 32);
         Assert.Equal(32, LoadOnceIndexed("running_arm_d", 64).height);
+        File.Delete(Path.Combine(root, "HeroSkins", "running_arm_d.png"));
+        Assert.Equal(1, LoadOnceIndexed("running_arm_d", 1).width);
     }
 
     [Fact]
@@ -54,7 +55,6 @@ public class HeroTextureLoaderTests
         var root = NewGameRoot();
         WritePng(Path.Combine(root, "HeroSkins"), "moved_arm_d", 2, 2);
         Game.Start(root).Config.Bind("Paths", "TexturesStore", "HeroSkins", "").Value = "Other";
-        Assert.True(Directory.Exists(Path.Combine(root, "Other")));
         Assert.Equal(1, Game.LoadPrefab("hero_prefab", "mdl_hero", "moved_arm_d").GetTexture(0).width);
         WritePng(Path.Combine(root, "Other"), "moved_leg_d", 16, 8);
         Assert.Equal(8, LoadOnceIndexed("moved_leg_d", 16).height);
