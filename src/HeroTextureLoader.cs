@@ -41,6 +41,7 @@ namespace DD2.HeroTextureLoader
             Logger.LogInfo($"Loading textures from {dir}");
             // Cleared first so deleted or renamed files drop out of the index on reload.
             TexPaths.Clear();
+            TexCache.Clear();
             // Creates the folder if it is absent so GetFiles does not throw on first run; does
             // nothing when it already exists.
             Directory.CreateDirectory(dir);
@@ -105,7 +106,7 @@ namespace DD2.HeroTextureLoader
                                                 continue;
 
                                             Logger.LogInfo($"Loading {texPath}");
-                                            // Cached by texture name, so each PNG is read once and
+                                            // Cached by texture name, so each PNG is read once per index and
                                             // the same Texture2D is shared by every material that
                                             // uses that name.
                                             if (!TexCache.TryGetValue(texName, out Texture2D tex2D))
