@@ -73,24 +73,24 @@ namespace DD2.HeroTextureLoader
             watcher.Renamed += reload.Invoke;
         }
 
-        private void ReplaceTextures(AssetLoadedContext obj)
+        private void ReplaceTextures(AssetLoadedContext context)
         {
-            foreach (var asset in obj.Assets) 
+            foreach (var asset in context.Assets) 
             {
-                if (asset is GameObject mdl) 
+                if (asset is GameObject prefab) 
                 {
                     if (asset.name.EndsWith("prefab")) 
                     {
                         Logger.LogInfo(asset.name);
-                        var transform = mdl.GetComponent<Transform>();
+                        var transform = prefab.GetComponent<Transform>();
                         // Only two levels are searched: direct children named mdl_, then their
                         // direct children named msh_.
                         foreach (Transform child in transform) {
                             if (child.name.StartsWith("mdl_")) {
-                                foreach (Transform child1 in child) {
-                                    if (child1.name.StartsWith("msh_")) {
-                                        Logger.LogInfo($"Found child mesh {child1.name}");
-                                        var mesh = child1.GetComponent<SkinnedMeshRenderer>();
+                                foreach (Transform meshChild in child) {
+                                    if (meshChild.name.StartsWith("msh_")) {
+                                        Logger.LogInfo($"Found child mesh {meshChild.name}");
+                                        var mesh = meshChild.GetComponent<SkinnedMeshRenderer>();
                                         var ids = mesh.material.GetTexturePropertyNameIDs();
                                         foreach (var id in ids)
                                         {
