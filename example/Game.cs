@@ -1,4 +1,4 @@
-// Plays the game and BepInEx; see the README's Run section.
+// Plays the game and BepInEx.
 using System;
 using BepInEx;
 using DD2.HeroTextureLoader;

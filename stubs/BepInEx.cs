@@ -1,4 +1,4 @@
-// Stand-in for BepInEx 5, the plug-in loader: only the members that are called.
+// Stand-in for BepInEx 5, the plug-in loader.
 using System;
 using System.Collections.Generic;
 using BepInEx.Configuration;

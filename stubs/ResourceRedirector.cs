@@ -1,4 +1,4 @@
-// Stand-in for XUnity.ResourceRedirector; ResourceLoaded plays Unity loading a resource.
+// Stand-in for XUnity.ResourceRedirector.
 using System;
 
 namespace XUnity.ResourceRedirector

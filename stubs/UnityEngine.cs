@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: only the members that are called.
+// Stand-in for UnityEngine.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

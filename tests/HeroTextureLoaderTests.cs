@@ -9,11 +9,14 @@ public class HeroTextureLoaderTests
 {
     private static string NewGameRoot() => Directory.CreateTempSubdirectory().FullName;
 
+    // Renamed once written: the watcher sees one change, and a whole PNG.
     private static void WritePng(string folder, string name, int width, int height)
     {
         Directory.CreateDirectory(folder);
-        using var stream = File.Create(Path.Combine(folder, name + ".png"));
-        new ImageWriter().WritePng(new byte[width * height * 4], width, height, ColorComponents.RedGreenBlueAlpha, stream);
+        var file = Path.Combine(folder, name);
+        using (var stream = File.Create(file))
+            new ImageWriter().WritePng(new byte[width * height * 4], width, height, ColorComponents.RedGreenBlueAlpha, stream);
+        File.Move(file, file + ".png");
     }
 
     private static Texture LoadOnceIndexed(string name, int width)
